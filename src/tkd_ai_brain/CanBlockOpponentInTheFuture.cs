@@ -1,0 +1,27 @@
+using tkd;
+using behavior;
+
+/*
+ * GENERAL HINTS FOR EMBODIED(ish) AGENTS
+ * FOR MAKING THEM REALLY HUMAN
+ * 
+ * Human beings need to have a distribution of reaction speeds. Impossibly fast response is inhuman.
+ * (think around 50ms to 1 sec) Near-zero response to high-danger situations is also seen. We would 
+ * call s-path external stimulus in humans. 
+ * https://en.wikipedia.org/wiki/S-path_(nervous_system)
+ */
+namespace tkd_ai_brain
+{
+  /// <summary>
+  /// True when the opponent's current attack could be blocked later on.
+  /// </summary>
+  public class CanBlockOpponentInTheFuture : BoolNode<GameState>
+  {
+
+    public override bool EvaluateBool(GameState state)
+    {
+      return state.opponent.attack.canBeBlockedByOpponentInTheFuture;      
+    }
+    
+  }
+}

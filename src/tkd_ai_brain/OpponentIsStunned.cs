@@ -1,0 +1,17 @@
+using behavior;
+using tkd;
+
+namespace tkd_ai_brain
+{
+  /// <summary>
+  /// True only in the opponent's Stunned mode.
+  /// </summary>
+  public class OpponentIsStunned : BoolNode<GameState>
+  {
+    public override bool EvaluateBool( GameState state )
+    {
+      bool isStunned = state.opponent.mode == AvatarState.Mode.Stunned;
+      return isStunned;
+    }
+  }
+}
