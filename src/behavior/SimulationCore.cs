@@ -58,7 +58,7 @@ namespace tkd
 	/// </summary>
 	[ProtoContract]public enum AnimFrameMode
 	{
-		Windup,
+		Startup,
 		Active,
 		Recovery,
 	}

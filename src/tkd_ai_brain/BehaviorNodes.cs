@@ -23,16 +23,16 @@ namespace tkd_ai_brain
       blockExitFrame = 0;
     }
 
-    public override Result Update( GameState state )
+    public override unsafe Result Update( GameState state )
     {
 
       // Uses its own 1.7 range check, matching the defend branch's entry range.
       if ( evalClose.Update( state ) == Result.Success && ArenaSim.IsAttacking( state.arenaState.State, state.opponent.player.Id ) )
       {
         // Looks ahead one frame using both players' current inputs.
-        var sim = state.arenaState.SimulateNext( state.arenaState.State.Input( 0 ), state.arenaState.State.Input( 1 ) );
+        var sim = state.arenaState.SimulateNext( *state.arenaState.State.Input( 0 ), *state.arenaState.State.Input( 1 ) );
         var frameDataOne = ArenaSim.GetPlayingAnim( sim.State, 0 );
-        var playerAnimFrame = sim.State.Player( 0 ).Get().Move.FrameCurrent;
+        var playerAnimFrame = sim.State.Player( 0 )->Move.FrameCurrent;
         var activeFrame = frameDataOne.firstActiveFrame;
         var anim = ArenaSim.GetPlayingFrame( sim.State, 0 );
 

@@ -33,7 +33,7 @@ namespace tkd_game {
 		/// </summary>
 		private bool resetFlag = true;
 
-		public SinglePlayerGame(GameConfig cfg, Repository repository, string aiConfigFile) {
+		public SinglePlayerGame(tkd.GameConfig cfg, Repository repository, string aiConfigFile) {
 			aiPlayer = AiPlayerCreator.CreatePlayer(cfg.arenaConfig, 1, new AiRepositoryWrapper(repository), aiConfigFile);
 			runner = new GameRunner(cfg);
 			runner.StateConfirmed = s => {

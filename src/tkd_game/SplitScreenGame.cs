@@ -23,7 +23,7 @@ namespace tkd_game {
 			set { runner.StateSimulated = value; }
 		}
 
-		public SplitScreenGame(GameConfig cfg) {
+		public SplitScreenGame(tkd.GameConfig cfg) {
 			runner = new GameRunner(cfg);
 			runner.StateConfirmed = s => {
 				if (StateConfirmedCallback != null) {

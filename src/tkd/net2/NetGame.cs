@@ -3,7 +3,6 @@ using System.Diagnostics;
 using UdpKit;
 using ProtoBuf;
 using ProtoBuf.Meta;
-using GamepadInput;
 
 namespace tkd.net2
 {
@@ -371,8 +370,9 @@ namespace tkd.net2
 		/// </summary>
 		private void PollNetwork()
 		{
-			// Relies on NetGameStatus declaration order: states before Connected compare lower.
-			if( (int)NetworkStatus < (int)NetGameStatus.Connected )
+			// Relies on NetGameStatus declaration order: every state up to and including Connected
+			// is polled; only Disconnected, after it, is not.
+			if( (int)NetworkStatus <= (int)NetGameStatus.Connected )
 			{
 				UdpEvent udpEvent;
 				while(netSocket.Poll(out udpEvent))
