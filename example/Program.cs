@@ -99,7 +99,7 @@ namespace example
 			for (int i = 0; i < GameRunner.SIMULATION_FPS; i++) {
 				tick(new Input2());
 			}
-			Console.WriteLine("network: {0}, ping {1:0.000} s, {2} bytes/s", game.NetworkStatus, game.Ping, game.BytesPerSecondSent);
+			Console.WriteLine("network: {0}, ping {1:0.000} s (aliased {2:0.000} s), {3} bytes/s", game.NetworkStatus, game.Ping, game.AliasedPing, game.BytesPerSecondSent);
 			return 0;
 		}
 

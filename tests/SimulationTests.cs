@@ -115,6 +115,24 @@ namespace tkd_tests
 			}
 		}
 
+		[Fact]
+		public void ArenaQueriesAndAMiss()
+		{
+			using (var play = Split()) {
+				play.Intro();
+				Assert.Equal(1f, ArenaSim.GetNormalizedPosition(-WorldSim.ARENA_BOUND));
+				Assert.Equal(0f, ArenaSim.GetNormalizedPosition(WorldSim.ARENA_BOUND));
+				Assert.Equal(0, ArenaSim.GetFramesRemaining(play.World, 0));
+				play.Run(1, In("H"), In(""));
+				Assert.Equal(27, ArenaSim.GetFramesRemaining(play.World, 0));
+				Assert.True(ArenaSim.CanActiveAttackBeBlockedInTheFuture(play.World, 0));
+				// Out of range: the kick misses and onMiss costs the attacker 50 more.
+				play.Run(20, In(""), In(""));
+				Assert.Equal(1000 - 150 - 50, play.P(0).Stamina);
+				Assert.Empty(play.Events);
+			}
+		}
+
 		static GameRunner Runner()
 		{
 			var config = new GameConfig();

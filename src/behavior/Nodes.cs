@@ -42,9 +42,9 @@ namespace behavior
 	}
 
 	/// <summary>
-	/// Children run in order of adding. A selector is locked while its last update returned Running.
-	/// With resume set it starts its next update at the child that returned Running, otherwise
-	/// always at the first child.
+	/// Children run in order of adding while they return the result that moves on. A selector is
+	/// locked while its last update returned Running. With resume set it starts its next update at
+	/// the child that returned Running, otherwise always at the first child.
 	/// </summary>
 	public abstract class Selector<T> : Node<T>, ITreeIterable<T>
 	{
@@ -54,10 +54,12 @@ namespace behavior
 		/// </summary>
 		protected int running;
 		private readonly bool resume;
+		private readonly Result next;
 
-		protected Selector(bool resume)
+		protected Selector(bool resume, Result next)
 		{
 			this.resume = resume;
+			this.next = next;
 		}
 
 		public bool Locked { get; private set; }
@@ -72,17 +74,22 @@ namespace behavior
 			children.Add(node);
 		}
 
+		/// <summary>
+		/// The first child whose result is not the one that moves on decides; else that result. The
+		/// lock changes only afterwards, so the chain's LockNodes see the last update's lock.
+		/// </summary>
 		public override Result Update(T state)
 		{
-			var result = Run(state, resume ? running : 0);
+			var result = next;
+			int i = resume ? running : 0;
+			for (; i < children.Count && result == next; i++)
+			{
+				result = children[i].Update(state);
+			}
 			Locked = result == Result.Running;
+			running = Locked ? i - 1 : 0;
 			return result;
 		}
-
-		/// <summary>
-		/// Runs the children from index first on and sets running.
-		/// </summary>
-		protected abstract Result Run(T state, int first);
 
 		public override void Reset()
 		{
@@ -106,23 +113,8 @@ namespace behavior
 	/// </summary>
 	public class SequenceSelector<T> : Selector<T>
 	{
-		public SequenceSelector(bool resume) : base(resume)
+		public SequenceSelector(bool resume) : base(resume, Result.Success)
 		{
-		}
-
-		protected override Result Run(T state, int first)
-		{
-			for (int i = first; i < children.Count; i++)
-			{
-				var result = children[i].Update(state);
-				if (result != Result.Success)
-				{
-					running = result == Result.Running ? i : 0;
-					return result;
-				}
-			}
-			running = 0;
-			return Result.Success;
 		}
 	}
 
@@ -131,23 +123,8 @@ namespace behavior
 	/// </summary>
 	public class PrioritySelector<T> : Selector<T>
 	{
-		public PrioritySelector(bool resume) : base(resume)
+		public PrioritySelector(bool resume) : base(resume, Result.Fail)
 		{
-		}
-
-		protected override Result Run(T state, int first)
-		{
-			for (int i = first; i < children.Count; i++)
-			{
-				var result = children[i].Update(state);
-				if (result != Result.Fail)
-				{
-					running = result == Result.Running ? i : 0;
-					return result;
-				}
-			}
-			running = 0;
-			return Result.Fail;
 		}
 	}
 
