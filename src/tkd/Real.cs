@@ -17,7 +17,6 @@ namespace tkd
 		public static explicit operator RealNumber(float f) { return new RealNumber { raw = (int)Math.Round(f * ONE) }; }
 		public static implicit operator RealNumber(int raw) { return new RealNumber { raw = raw }; }
 		public static RealNumber operator +(RealNumber a, RealNumber b) { return a.raw + b.raw; }
-		public static RealNumber operator -(RealNumber a, RealNumber b) { return a.raw - b.raw; }
 	}
 
 	[ProtoContract]
