@@ -21,7 +21,6 @@ namespace tkd_tests
 		public void HardWalksInAndLandsAttacks()
 		{
 			using (var play = Single("Hard")) {
-				int start = play.Distance;
 				play.Run(60 * 20, In(""));
 				Assert.True(play.Count(EventType.Hit, 0) > 0);
 				Assert.True(play.P(1).Points > 0);
