@@ -79,6 +79,34 @@ namespace tkd_tests
 			}
 		}
 
+		[Fact]
+		public void LeftSideAiTimesItsBlockOnTheKickAndForeseesItHold()
+		{
+			using (var play = new Play(tkd_game.GameConfig.Mode.SplitScreen)) {
+				play.Intro();
+				play.Run(56, In("K"), In("B"));
+				var config = AvatarBrainConfigLoader.GetBrainConfig("Hard");
+				config.PreActiveBlocking = new tkd_ai_brain.Time { Value = 2 };
+				var block = new tkd_ai_brain.BlockAction(config);
+				var evade = new tkd_ai_brain.EvadeAction();
+				int firstBlock = -1;
+				for (int frame = 0; frame < 20; frame++) {
+					play.Run(1, In("K"), In(frame == 0 ? "H" : ""));
+					using (var state = play.World.CloneAsEphemeral()) {
+						var seen = tkd_ai_nerve.SensorySystem.Sense(play.Game.GameConfig.arenaConfig, state, 0);
+						block.Update(seen);
+						firstBlock = firstBlock < 0 && block.Triggered ? frame : firstBlock;
+						// Player 0 holds its block, so the look-ahead foresees no hit.
+						Assert.NotEqual(behavior.Result.Fail, evade.Update(seen));
+					}
+				}
+				Assert.Equal(1, play.Count(EventType.Block, 0));
+				// The high kick's first active frame is 10: blocking starts two frames before it,
+				// looking one frame ahead.
+				Assert.Equal(7, firstBlock);
+			}
+		}
+
 		class Recorder : ITextResourceRepository
 		{
 			public List<string> Paths = new List<string>();

@@ -55,10 +55,12 @@ namespace tkd_tests
 		{
 			var buttons = new tkd.net2.InputFrame { frame = 1234, input = Play.In("FH") };
 			var action = new tkd.net2.InputFrame { frame = -5, input = new Input2 { Action = Input2.ACTION_SELECT_POWERS, Power0 = 7, Power1 = 200, Byte8 = 9 } };
+			var name = new tkd.net2.InputFrame { frame = 70, input = new Input2 { Action = Input2.ACTION_SELECT_NAME, Name = "Alexander th" } };
 			var stream = UdpKit.UdpSocket.Create(new UdpKit.UdpPlatformManaged(), new UdpKit.UdpConfig()).StreamPool.Acquire();
 			buttons.Pack(stream);
 			Assert.Equal(32 + 8 + 8, stream.Position);
 			action.Pack(stream);
+			name.Pack(stream);
 			stream.Position = 0;
 			var read = new tkd.net2.InputFrame();
 			read.Read(stream);
@@ -67,6 +69,8 @@ namespace tkd_tests
 			read.Read(stream);
 			Assert.Equal(-5, read.frame);
 			Assert.True(read.input == action.input);
+			read.Read(stream);
+			Assert.Equal("Alexander th", read.input.Name);
 		}
 	}
 }

@@ -176,6 +176,25 @@ namespace tkd_tests
 		}
 
 		[Fact]
+		public void ALaterInputIsConfirmedOnlyWithTheEarlierOnes()
+		{
+			var runner = Runner();
+			var confirmed = new System.Collections.Generic.List<int>();
+			runner.StateConfirmed = s => confirmed.Add(s.FrameNumber);
+			for (int i = 0; i < 4; i++) {
+				runner.AccumulateTime(GameRunner.SIMULATION_FRAME_TIME);
+				runner.SimulateNextFramePredicted(In(""), 0);
+				if (i == 1) {
+					runner.ConfirmInput(61, 1, In(""));
+				} else if (i == 2) {
+					runner.ConfirmInput(60, 1, In(""));
+				}
+			}
+			Assert.Equal(new[] { 60, 61 }, confirmed);
+			Assert.Equal(2, runner.PredictedFrameCount);
+		}
+
+		[Fact]
 		public void PredictionStopsAtThirtyFrames()
 		{
 			var runner = Runner();
@@ -193,6 +212,15 @@ namespace tkd_tests
 			IDisposable state = Runner().ConfirmedState.CloneAsEphemeral();
 			state.Dispose();
 			Assert.Throws<SimulationSanityException>(() => state.Dispose());
+		}
+
+		[Fact]
+		public void AZeroPushbackIsStoredAndLoaded()
+		{
+			var stored = new System.IO.MemoryStream();
+			ProtoBuf.Serializer.Serialize(stored, new Move { pushback = 0 });
+			stored.Position = 0;
+			Assert.Equal(0, ProtoBuf.Serializer.Deserialize<Move>(stored).pushback);
 		}
 
 		[Fact]

@@ -386,6 +386,7 @@ namespace tkd
 		/// </summary>
 		private void ResimulateConfirmedInput()
 		{
+			bool afterPrediction = false;
 			// Starts at -58 because each replay reads the frame before it.
 			for (int i = LOOP_START + 1; i <= LOOP_END; ++i)
 			{
@@ -398,8 +399,9 @@ namespace tkd
 						var state = this[a];
 						state.GameState     = WorldSim.Run(this[a - 1].GameState, this[a].Input0, this[a].Input1);
 						// Frames still waiting on input stay predicted but get the recomputed
-						// world.
-						if (state.SimulationStatus != SimulationStatus.Predicted)
+						// world; a frame after one of them is confirmed only once that one is.
+						afterPrediction |= state.SimulationStatus == SimulationStatus.Predicted;
+						if (!afterPrediction)
 						{
 							state.SimulationStatus = SimulationStatus.ConfirmedSimulation;
 							if (StateConfirmed != null)
@@ -423,6 +425,7 @@ namespace tkd
 					// One pass covers every later frame, so the outer search can stop.
 					break;
 				}
+				afterPrediction |= this[i].SimulationStatus == SimulationStatus.Predicted;
 			}
             
 		}

@@ -83,7 +83,7 @@ namespace tkd
         /// <summary>
         /// Absent in an asset means 250, not zero.
         /// </summary>
-        [ProtoBuf.ProtoMember(16, IsRequired = false)]
+        [ProtoBuf.ProtoMember(16, IsRequired = false), System.ComponentModel.DefaultValue(250)]
         public int pushback = 250;
 
 

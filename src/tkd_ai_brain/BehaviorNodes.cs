@@ -31,10 +31,10 @@ namespace tkd_ai_brain
       {
         // Looks ahead one frame using both players' current inputs.
         var sim = state.arenaState.SimulateNext( *state.arenaState.State.Input( 0 ), *state.arenaState.State.Input( 1 ) );
-        var frameDataOne = ArenaSim.GetPlayingAnim( sim.State, 0 );
-        var playerAnimFrame = sim.State.Player( 0 )->Move.FrameCurrent;
+        var frameDataOne = ArenaSim.GetPlayingAnim( sim.State, state.opponent.player.Id );
+        var playerAnimFrame = sim.State.Player( state.opponent.player.Id )->Move.FrameCurrent;
         var activeFrame = frameDataOne.firstActiveFrame;
-        var anim = ArenaSim.GetPlayingFrame( sim.State, 0 );
+        var anim = ArenaSim.GetPlayingFrame( sim.State, state.opponent.player.Id );
 
         // Example: current frame 10, PreActiveBlocking 3, first active frame 13 gives 10 + 3 >=
         // 13, so the block starts.

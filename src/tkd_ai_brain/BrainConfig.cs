@@ -26,9 +26,8 @@ namespace tkd_ai_brain
 
       public int GetRandomTimeSpan()
       {
-        // The generator is seeded from the current millisecond, so two calls in the same
-        // millisecond return the same value.
-        Random rdmTime = new Random(System.DateTime.Now.Millisecond);
+        // One shared generator, so draws made within the same millisecond still differ.
+        Random rdmTime = Random.Shared;
         // Random.Next excludes the upper bound, so the result lies in minimum to maximum minus
         // one; if maximum is below minimum, Random.Next throws.
         return rdmTime.Next( (int) minimum.Value, (int) maximum.Value );

@@ -11,7 +11,7 @@ namespace tkd_ai_brain
   {
     public override Result Update(GameState state)
     {
-      var playingFrame = ArenaSim.GetPlayingFrame( state.arenaState.State, 0 );
+      var playingFrame = ArenaSim.GetPlayingFrame( state.arenaState.State, state.opponent.player.Id );
       // A predicted hit wins over every other branch, so a cornered fighter that is about to be
       // hit fails rather than succeeds.
       if (EvalHit(state))
@@ -42,8 +42,8 @@ namespace tkd_ai_brain
     private unsafe bool EvalHit(GameState state)
     {
       var simulatedEphemeral = state.arenaState.SimulateNext(
-                                 *state.arenaState.State.Input( state.opponent.player.Id ),
-                                 *state.arenaState.State.Input( state.me.player.Id ) );
+                                 *state.arenaState.State.Input( 0 ),
+                                 *state.arenaState.State.Input( 1 ) );
 
       // grab all events that occured
       for (int processedEventCounter = 0; processedEventCounter < simulatedEphemeral.State.Arena()->EventCount; processedEventCounter ++)

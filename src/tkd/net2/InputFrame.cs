@@ -15,8 +15,9 @@ namespace tkd.net2 {
 		public object list { get; set; }
 
 		/// <summary>
-		/// Wire layout is an int frame, the full Byte0, then Byte1 to Byte8. Read mirrors this
-		/// order exactly, so both methods must change together.
+		/// Wire layout is an int frame, the full Byte0, then Byte1 to Byte8, and Byte9 to Byte12
+		/// when Action is not zero. Read mirrors this order exactly, so both methods must change
+		/// together.
 		/// </summary>
 		public void Pack(UdpStream s) {
 			s.WriteInt(frame);
@@ -41,6 +42,10 @@ namespace tkd.net2 {
 				s.WriteByte(input.Byte6);
 				s.WriteByte(input.Byte7);
 				s.WriteByte(input.Byte8);
+				s.WriteByte(input.Byte9);
+				s.WriteByte(input.Byte10);
+				s.WriteByte(input.Byte11);
+				s.WriteByte(input.Byte12);
 			}
 		}
 
@@ -67,6 +72,10 @@ namespace tkd.net2 {
 				input.Byte6 = s.ReadByte();
 				input.Byte7 = s.ReadByte();
 				input.Byte8 = s.ReadByte();
+				input.Byte9 = s.ReadByte();
+				input.Byte10 = s.ReadByte();
+				input.Byte11 = s.ReadByte();
+				input.Byte12 = s.ReadByte();
 			}
 		}
 	}
