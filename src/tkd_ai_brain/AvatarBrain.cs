@@ -82,15 +82,15 @@ namespace tkd_ai_brain
       MoveToPointIsInCorner evalGoDownCorner = new MoveToPointIsInCorner ();
       UntilSuccess<GameState> viewSwitchEvalCloseNode = new UntilSuccess<GameState> ();
       PrioritySelector<GameState> viewSwitchEvalCloseChoice = new PrioritySelector<GameState> (false); 
-      OpponentInVicinity opponentIsCloseReverse = new OpponentInVicinity (1.2f);
+      OpponentInVicinity opponentIsClose = new OpponentInVicinity (1.2f);
       // Moving towards the opponent is inverted so that, while still out of range, the choice
       // fails and UntilSuccess keeps stepping in.
-      Inverter<GameState> opponentIsClose = new Inverter<GameState> (new MoveTowardsAction ());
+      Inverter<GameState> notCloseToEnemy = new Inverter<GameState> (new MoveTowardsAction ());
       SequenceSelector<GameState> viewSwitchSetups = new SequenceSelector<GameState> (false);
       ClinchAction viewSwitchClinch = new ClinchAction ();
 
-      viewSwitchEvalCloseChoice.Add (opponentIsCloseReverse);
       viewSwitchEvalCloseChoice.Add (opponentIsClose);
+      viewSwitchEvalCloseChoice.Add (notCloseToEnemy);
       viewSwitchEvalCloseNode.Add (viewSwitchEvalCloseChoice);
       viewSwitchAvoid.Add (evalGoDownCorner);
       viewSwitchAvoid.Add (viewSwitchEvalCloseNode);
@@ -104,12 +104,12 @@ namespace tkd_ai_brain
       UntilSuccess<GameState> viewSwitchEvalCloseNode2 = new UntilSuccess<GameState> ();
       PrioritySelector<GameState> viewSwitchEvalCloseChoice2 = new PrioritySelector<GameState> (false); 
       // The counter clinch closes in slightly tighter than the avoid branch, 1.1 against 1.2.
-      OpponentInVicinity opponentIsCloseReverse2 = new OpponentInVicinity (1.1f);
-      Inverter<GameState> opponentIsClose2 = new Inverter<GameState> (new MoveTowardsAction ());
+      OpponentInVicinity opponentIsClose2 = new OpponentInVicinity (1.1f);
+      Inverter<GameState> notCloseToEnemy2 = new Inverter<GameState> (new MoveTowardsAction ());
       ClinchAction viewSwitchClinch2 = new ClinchAction ();
 
-      viewSwitchEvalCloseChoice2.Add (opponentIsCloseReverse2);
       viewSwitchEvalCloseChoice2.Add (opponentIsClose2);
+      viewSwitchEvalCloseChoice2.Add (notCloseToEnemy2);
       viewSwitchEvalCloseNode2.Add (viewSwitchEvalCloseChoice2);
       viewSwitchCounter.Add (viewSwitchCounterChance);
       viewSwitchCounter.Add (viewSwitchEvalCloseNode2);
@@ -318,8 +318,8 @@ namespace tkd_ai_brain
       if (debugMessage != null)
         evalChance.DebugMessage = debugMessage;
 
-      LockNode<GameState> blockAttackLock = new LockNode<GameState>( lockParent); // if child deceides to lock - it will be this node
-      Inverter<GameState> hasSucceeded = new Inverter<GameState>( blockAttackLock ); // returns success when child is locked this way
+      LockNode<GameState> parentLock = new LockNode<GameState>( lockParent); // if child deceides to lock - it will be this node
+      Inverter<GameState> hasSucceeded = new Inverter<GameState>( parentLock ); // returns success when child is locked this way
 
       preChanceEvalChoice.Add( evalChance );
       preChanceEvalChoice.Add( hasSucceeded ); // chance node will try to do node= fail // Lock will evaluate as success
@@ -332,8 +332,8 @@ namespace tkd_ai_brain
     {
 
       PrioritySelector<GameState> provideAlwaysLockedValue = new PrioritySelector<GameState>( false ); // no lock
-      LockNode<GameState> blockAttackLock = new LockNode<GameState>( lockParent ); // if child deceides to lock - it will be this node
-      Inverter<GameState> provideAlwaysLockedValue2 = new Inverter<GameState>( blockAttackLock ); // if this node is locked, false will be returned
+      LockNode<GameState> parentLock = new LockNode<GameState>( lockParent ); // if child deceides to lock - it will be this node
+      Inverter<GameState> provideAlwaysLockedValue2 = new Inverter<GameState>( parentLock ); // if this node is locked, false will be returned
       provideAlwaysLockedValue.Add( evalNode );
       provideAlwaysLockedValue.Add( provideAlwaysLockedValue2 ); // chance node will try to do node= fail // Lock will evaluate as success
       return provideAlwaysLockedValue;
@@ -352,14 +352,14 @@ namespace tkd_ai_brain
 
       SetEscapeGotoPoint setTarget = new SetEscapeGotoPoint();
       SequenceSelector<GameState> gotoStateBackupSequence = new SequenceSelector<GameState>(false);
-      // Fails whenever the fighter is not cornered, so the move is retried each frame and the
+      // Fails once the fighter is cornered; until then the move is retried each frame, so the
       // target follows corner changes.
-      Inverter<GameState> alwaysFails = new Inverter<GameState>(new IAmCornered ());
-      MoveToAction gotTargetAttempt = new MoveToAction ();
+      Inverter<GameState> notCornered = new Inverter<GameState>(new IAmCornered ());
+      MoveToAction gotoTargetAttempt = new MoveToAction ();
 
       //need to continously update when corner change occurs failures
-      gotoStateBackupSequence.Add( alwaysFails );
-      gotoStateBackupSequence.Add( gotTargetAttempt );
+      gotoStateBackupSequence.Add( notCornered );
+      gotoStateBackupSequence.Add( gotoTargetAttempt );
 
 
       recoverStaminaBehavior.Add( tooLittleStamina );

@@ -31,14 +31,14 @@ namespace tkd_ai_brain
       {
         // Looks ahead one frame using both players' current inputs.
         var sim = state.arenaState.SimulateNext( *state.arenaState.State.Input( 0 ), *state.arenaState.State.Input( 1 ) );
-        var frameDataOne = ArenaSim.GetPlayingAnim( sim.State, state.opponent.player.Id );
+        var playingAnim = ArenaSim.GetPlayingAnim( sim.State, state.opponent.player.Id );
         var playerAnimFrame = sim.State.Player( state.opponent.player.Id )->Move.FrameCurrent;
-        var activeFrame = frameDataOne.firstActiveFrame;
-        var anim = ArenaSim.GetPlayingFrame( sim.State, state.opponent.player.Id );
+        var activeFrame = playingAnim.firstActiveFrame;
+        var playingFrame = ArenaSim.GetPlayingFrame( sim.State, state.opponent.player.Id );
 
         // Example: current frame 10, PreActiveBlocking 3, first active frame 13 gives 10 + 3 >=
         // 13, so the block starts.
-        if ( anim.mode == AnimFrameMode.Active || ( anim.mode == AnimFrameMode.Startup && playerAnimFrame + ( long ) preBlockFrames.Value >= activeFrame ) )
+        if ( playingFrame.mode == AnimFrameMode.Active || ( playingFrame.mode == AnimFrameMode.Startup && playerAnimFrame + ( long ) preBlockFrames.Value >= activeFrame ) )
         {
 
           // The block type in use is saved before a plain block is forced, and put back once the

@@ -12,7 +12,7 @@ namespace tkd_ai_brain
     private Chance chanceToSucceed;
     private PseudoRandom random;
 
-    public IntentionallyFail(behavior.Node<GameState> state, Chance successChance, PseudoRandom randomToUse)
+    public IntentionallyFail(behavior.Node<GameState> parent, Chance successChance, PseudoRandom randomToUse)
     {
       chanceToSucceed = successChance;
       random = randomToUse;
@@ -26,8 +26,8 @@ namespace tkd_ai_brain
     public override void Reset()
     {
       // based on the probability there will be a chance to succeed at first randomly.
-      bool failToFollowUp = random.Chance(chanceToSucceed);
-      if (failToFollowUp)
+      bool succeeds = random.Chance(chanceToSucceed);
+      if (succeeds)
       {
         framesToFail = 0;
       }

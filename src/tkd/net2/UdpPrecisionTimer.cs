@@ -11,8 +11,8 @@ namespace tkd.net2
 		/// </summary>
 		internal static uint GetCurrentTime() {
 			var now = Stopwatch.GetTimestamp() - start;
-			var ns = now * freq;
-			return (uint)( ns * 1000 );
+			var seconds = now * freq;
+			return (uint)( seconds * 1000 );
 		}
 	}
 }
