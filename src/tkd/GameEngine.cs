@@ -200,19 +200,17 @@ namespace tkd
 		{
 			get
 			{
-				var state = simulationStates[ToArrayIndex(index)];
-
-				return state;
+				return simulationStates[ToArrayIndex(index)];
 			}
 			set
 			{
-				IntPtr currentMemoryAddress = new IntPtr(0);
+				IntPtr currentMemoryAddress;
 				unsafe
 				{
 					currentMemoryAddress = new IntPtr(simulationStates[ToArrayIndex(index)].GameState.StateUnchecked);
 				}
 
-				IntPtr newMemoryAddress = new IntPtr(0);
+				IntPtr newMemoryAddress;
 				unsafe
 				{
 					newMemoryAddress = new IntPtr(value.GameState.StateUnchecked);

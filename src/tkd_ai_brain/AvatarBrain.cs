@@ -467,8 +467,7 @@ namespace tkd_ai_brain
           {
             // Matching is by class name, so renaming an action class silently stops it being
             // reported.
-            string actionString = action.GetType().Name;
-            switch (actionString)
+            switch (action.GetType().Name)
             {
 
               case "BlockAction":

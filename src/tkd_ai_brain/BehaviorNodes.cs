@@ -38,7 +38,7 @@ namespace tkd_ai_brain
 
         // Example: current frame 10, PreActiveBlocking 3, first active frame 13 gives 10 + 3 >=
         // 13, so the block starts.
-        if ( playingFrame.mode == AnimFrameMode.Active || ( playingFrame.mode == AnimFrameMode.Startup && playerAnimFrame + ( long ) preBlockFrames.Value >= activeFrame ) )
+        if ( playingFrame.mode == AnimFrameMode.Active || ( playingFrame.mode == AnimFrameMode.Startup && playerAnimFrame + preBlockFrames.Value >= activeFrame ) )
         {
 
           // The block type in use is saved before a plain block is forced, and put back once the

@@ -27,10 +27,9 @@ namespace tkd_ai_brain
       public int GetRandomTimeSpan()
       {
         // One shared generator, so draws made within the same millisecond still differ.
-        Random rdmTime = Random.Shared;
         // Random.Next excludes the upper bound, so the result lies in minimum to maximum minus
         // one; if maximum is below minimum, Random.Next throws.
-        return rdmTime.Next( (int) minimum.Value, (int) maximum.Value );
+        return Random.Shared.Next( (int) minimum.Value, (int) maximum.Value );
       }
     }
 

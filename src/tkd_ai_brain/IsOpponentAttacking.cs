@@ -12,10 +12,8 @@ namespace tkd_ai_brain
     public override bool EvaluateBool( GameState state )
     {
       var frame = tkd.ArenaSim.GetPlayingFrame( state.arenaState.State, state.opponent.player.Id );
-      bool isAttacking = state.opponent.mode == AvatarState.Mode.Attacking
+      return state.opponent.mode == AvatarState.Mode.Attacking
         && (frame.mode == AnimFrameMode.Startup || frame.mode == AnimFrameMode.Active);
-
-      return isAttacking;
     }
   }
 }

@@ -10,8 +10,7 @@ namespace tkd_ai_brain
   {
     public override bool EvaluateBool( GameState state )
     {
-      bool isStunned = state.opponent.mode == AvatarState.Mode.Stunned;
-      return isStunned;
+      return state.opponent.mode == AvatarState.Mode.Stunned;
     }
   }
 }

@@ -20,7 +20,7 @@ namespace tkd_ai_brain
       // Works in world x and normalizes afterward, so the distance is in world units rather than
       // normalized ones.
       float wantedPosition = CalculateSafespot( (float) state.opponent.position.x, !state.me.isLeft);
-      AIDataHelper.GotoPoint = (float) ArenaSim.GetNormalizedPosition( (RealNumber)wantedPosition );
+      AIDataHelper.GotoPoint = ArenaSim.GetNormalizedPosition( (RealNumber)wantedPosition );
       return behavior.Result.Success;
     }
 

@@ -19,8 +19,7 @@ namespace tkd_ai_nerve
       // Players are 0 and 1, so the opponent is always the other index.
       state.opponent = SenseAvatar( arenaState.State, 1 - iAmPlayerIndex );
       // Distance between the two players, whichever one is me.
-      var avatarDistance = tkd.Real3.Distance( arenaState.State.Player( 0 )->Position, arenaState.State.Player( 1 )->Position );
-      state.avatarDistance = (float)avatarDistance;
+      state.avatarDistance = (float)tkd.Real3.Distance( arenaState.State.Player( 0 )->Position, arenaState.State.Player( 1 )->Position );
 
       return state;
     }

@@ -11,9 +11,7 @@ namespace tkd_ai_player
       // load AI Config
       var brainConfig = AvatarBrainConfigLoader.Load( repository, name );
       // Every created player gets seed 99, so two AI players with the same config act alike.
-      AiPlayer result = new AiPlayer( arenaConfig, brainConfig, iAmPlayerIndex, 99);
-
-      return result;
+      return new AiPlayer( arenaConfig, brainConfig, iAmPlayerIndex, 99);
     }
 
     public static AiPlayer CreateDebugAiPlayer(
@@ -24,9 +22,7 @@ namespace tkd_ai_player
       // The brain config name comes from the "ai_player/debug" text resource.
       string ymlText = repository.LoadText( "ai_player/debug" );
       var debugAiPlayerConfig = YamlDeserializer.Deserialize<DebugAiPlayerConfig>( ymlText );
-      var result = CreatePlayer( arenaConfig, iAmPlayerIndex, repository, debugAiPlayerConfig.name );
-
-      return result;
+      return CreatePlayer( arenaConfig, iAmPlayerIndex, repository, debugAiPlayerConfig.name );
     }
   }
 }

@@ -15,8 +15,7 @@ namespace tkd_ai_player {
 		public static BrainConfig Load(ITextResourceRepository repository, string name) {
 			var resource = string.Format("ai_player/{0}", name);
 			var text = repository.LoadText(resource);
-			var c = BrainConfigSerializer.Deserialize(text);
-			return c;
+			return BrainConfigSerializer.Deserialize(text);
 		}
 
 		/// <summary>
@@ -45,7 +44,7 @@ namespace tkd_ai_player {
 		/// nonzero here. Every evade, block, attack and fake-attack chance is 0.
 		/// </summary>
 		public static BrainConfig GetPassiveBrainConfig() {
-			BrainConfig b = new BrainConfig {
+			return new BrainConfig {
 				ChanceEvade = new Chance { Value = 0 },
 				ChanceBlock = new Chance { Value = 0 },
 				ChanceFocusReact = new Chance { Value = 0 },
@@ -85,9 +84,7 @@ namespace tkd_ai_player {
 				PostActiveBlocking = new Time { Value = 0 },
 				FakeAttackIncreaseModifier = 1.25f,
 				FakeAttackDecreaseModifier = 0.75f
-			}; 
-
-			return b;
+			};
 		}
 
 		/// <summary>
@@ -99,7 +96,7 @@ namespace tkd_ai_player {
 			// Tech attacks are off in every preset: CanTechAttack is false and ChanceTechAttack is
 			// 0 together. StaminaThreshold 10 and MaximumStaminaAdvantage 50 are shared by all
 			// non-passive presets.
-			BrainConfig b = new BrainConfig {
+			return new BrainConfig {
 				ChanceEvade = new Chance { Value = 40 },
 				ChanceBlock = new Chance { Value = 65 },
 				ChanceFocusReact = new Chance { Value = 50 },
@@ -139,9 +136,7 @@ namespace tkd_ai_player {
 				PostActiveBlocking = new Time { Value = 10 },
 				FakeAttackIncreaseModifier = 1.25f,
 				FakeAttackDecreaseModifier = 0.75f
-			}; 
-
-			return b;
+			};
 		}
 
 		/// <summary>
@@ -150,7 +145,7 @@ namespace tkd_ai_player {
 		/// </summary>
 		public static BrainConfig GetMediumBrainConfig() {
 
-			BrainConfig b = new BrainConfig {
+			return new BrainConfig {
 				ChanceEvade = new Chance { Value = 25 },
 				ChanceBlock = new Chance { Value = 75 },
 				ChanceFocusReact = new Chance { Value = 60 },
@@ -191,8 +186,6 @@ namespace tkd_ai_player {
 				FakeAttackIncreaseModifier = 1.25f,
 				FakeAttackDecreaseModifier = 0.75f
 			};
-
-			return b;
 		}
 
 		/// <summary>
@@ -201,7 +194,7 @@ namespace tkd_ai_player {
 		/// 55), higher than Extreme's 45.
 		/// </summary>
 		public static BrainConfig GetHardBrainConfig() {
-			BrainConfig b = new BrainConfig {
+			return new BrainConfig {
 				ChanceEvade = new Chance { Value = 10 },
 				ChanceBlock = new Chance { Value = 85 },
 				ChanceFocusReact = new Chance { Value = 70 },
@@ -241,9 +234,7 @@ namespace tkd_ai_player {
 				PostActiveBlocking = new Time { Value = 5 },
 				FakeAttackIncreaseModifier = 1.0f,
 				FakeAttackDecreaseModifier = 0.75f
-			}; 
-
-			return b;
+			};
 		}
 
 		/// <summary>
@@ -251,7 +242,7 @@ namespace tkd_ai_player {
 		/// is also 0.
 		/// </summary>
 		public static BrainConfig GetExtremeBrainConfig() {
-			BrainConfig b = new BrainConfig {
+			return new BrainConfig {
 				ChanceEvade = new Chance { Value = 0 },
 				ChanceBlock = new Chance { Value = 95 },
 				ChanceFocusReact = new Chance { Value = 90 },
@@ -291,9 +282,7 @@ namespace tkd_ai_player {
 				PostActiveBlocking = new Time { Value = 5 },
 				FakeAttackIncreaseModifier = 1.0f,
 				FakeAttackDecreaseModifier = 0.75f
-			}; 
-			
-			return b;
+			};
 		}
 	}
 }

@@ -372,7 +372,7 @@ namespace tkd.net2
 		{
 			// Relies on NetGameStatus declaration order: every state up to and including Connected
 			// is polled; only Disconnected, after it, is not.
-			if( (int)NetworkStatus <= (int)NetGameStatus.Connected )
+			if( NetworkStatus <= NetGameStatus.Connected )
 			{
 				UdpEvent udpEvent;
 				while(netSocket.Poll(out udpEvent))
