@@ -22,7 +22,7 @@ namespace tkd.net2 {
 		public void Pack(UdpStream s) {
 			s.WriteInt(frame);
 			s.WriteByte(input.Byte0);
-			if (input.Action == 0) {
+			if (input.Action == Input2.ACTION_NONE) {
 				// With Action zero, each of Byte1 to Byte8 is sent as one bit, 8 bits instead of
 				// 64. Any value above 1 loses its higher bits.
 				s.WriteByte(input.Byte1, 1);
@@ -54,7 +54,7 @@ namespace tkd.net2 {
 			input.Byte0 = s.ReadByte();
 			// Byte0 is read first so this test can take the writer's branch. That only works if
 			// Action is carried within Byte0.
-			if (input.Action == 0) {
+			if (input.Action == Input2.ACTION_NONE) {
 				input.Byte1 = s.ReadByte(1);
 				input.Byte2 = s.ReadByte(1);
 				input.Byte3 = s.ReadByte(1);
